@@ -1,5 +1,6 @@
 // The start: does the engine's part for the launcher's scene. It builds the scene's objects, applies the
-// inspector values given as Field=value, sends Start, passes each other word as a button click, and prints the screen.
+// inspector values given as Field=value, sends Awake and Start, passes each other word as a button click, and prints
+// the screen.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,8 +40,10 @@ public static class LauncherScene
             field.SetValue(field.DeclaringType == typeof(Player) ? (object)player : launcher, Convert.ChangeType(pair[1], field.FieldType));
         }
 
-        launcherObject.SendMessage("Start");
+        // The engine calls every Awake before any Start, and Start in no set order: here the Player's first.
+        launcherObject.SendMessage("Awake");
         playerObject.SendMessage("Start");
+        launcherObject.SendMessage("Start");
         foreach (string click in clicks)
         {
             launcherObject.SendMessage(click);

@@ -42,7 +42,7 @@ public class RMLauncher : MonoBehaviour
     public string Social_2;
     public string Social_3;
 
-    void Start()
+    void Awake()
     {
         Kb.text = "Current Version";
         Screen.SetResolution(1920, 1080, false);
@@ -88,6 +88,7 @@ public class RMLauncher : MonoBehaviour
             string _path = Launcher_Path + "/VelraRix/RMLauncher/VelraRix-main/LauncherVersion.txt";
             ReadTextFile(_path);
         }
+        www.Dispose();
     }
 
     void ReadTextFile(string _path)
@@ -163,6 +164,7 @@ public class RMLauncher : MonoBehaviour
             yield return new WaitForSeconds(0.1f);
             Application.Quit();
         }
+        www.Dispose();
     }
 
     

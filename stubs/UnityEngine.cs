@@ -146,5 +146,8 @@ namespace UnityEngine.Networking
             }
             return null;
         }
+
+        // Holds nothing to release: the download is done and its file closed when SendWebRequest returns.
+        public void Dispose() { }
     }
 }
