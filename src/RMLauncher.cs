@@ -30,7 +30,6 @@ public class RMLauncher : MonoBehaviour
 
     public string Download_new_Launcher;
     public Slider Patcher;
-    UnityWebRequest New_Download;
     public Text Kb;
     public GameObject New_Versione_Mex;
 
@@ -142,10 +141,9 @@ public class RMLauncher : MonoBehaviour
         
         UnityWebRequest www = new UnityWebRequest(Download_new_Launcher, "GET");
         www.downloadHandler = new DownloadHandlerFile(Launcher_Path + "/VelraRix/temp/Launcher.zip");
-        New_Download = www;
         yield return www.SendWebRequest();
 
-        if (New_Download.result == UnityWebRequest.Result.Success)
+        if (www.result == UnityWebRequest.Result.Success)
         {
             ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/temp/Launcher.zip", Launcher_Path + "/VelraRix/temp");
             ZipFile.ExtractToDirectory(Launcher_Path + "/VelraRix/temp/VelraRix-Test/UnityDll.zip", Launcher_Path + "/VelraRix/temp/VelraRix-Test");
