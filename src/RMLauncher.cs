@@ -24,7 +24,7 @@ public class RMLauncher : MonoBehaviour
     public string Download_Launch_Version;
 
     public Text Launcher_Version;
-    string inp_ln;
+    string _latestVersion;
 
 
 
@@ -93,23 +93,23 @@ public class RMLauncher : MonoBehaviour
     void ReadTextFile(string _path)
     {
         StreamReader _srLine = new StreamReader(_path);
-        data_ln();
+        CheckVersion();
 
-        void data_ln()
+        void CheckVersion()
         {
             while (!_srLine.EndOfStream)
             {
-                inp_ln = _srLine.ReadLine();
+                _latestVersion = _srLine.ReadLine();
             }
             _srLine.Close();
 
-            if (_player.Version_Launcher != inp_ln)
+            if (_player.Version_Launcher != _latestVersion)
             {
                 New_Versione_Mex.SetActive(true);
             }
             else
             {
-                _player.Version_Launcher = inp_ln;
+                _player.Version_Launcher = _latestVersion;
                 Launcher_Version.text = _player.Version_Launcher;
                 Button_Games.SetActive(true);
             }
@@ -152,7 +152,7 @@ public class RMLauncher : MonoBehaviour
 
             
             _player.New_Launcher = true;
-            _player.Version_Launcher = inp_ln;
+            _player.Version_Launcher = _latestVersion;
 
             ProcessStartInfo _process = new ProcessStartInfo(Launcher_Path + "/VelraRix/temp/VelraRix-Test/Launcher.bat");
             _process.Verb = "runas";
