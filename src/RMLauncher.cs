@@ -154,10 +154,10 @@ public class RMLauncher : MonoBehaviour
             _player.New_Launcher = true;
             _player.Version_Launcher = _latestVersion;
 
-            ProcessStartInfo _process = new ProcessStartInfo(Launcher_Path + "/VelraRix/temp/VelraRix-Test/Launcher.bat");
-            _process.Verb = "runas";
+            ProcessStartInfo _startInfo = new ProcessStartInfo(Launcher_Path + "/VelraRix/temp/VelraRix-Test/Launcher.bat");
+            _startInfo.Verb = "runas";
 
-            Process.Start(_process);
+            Process.Start(_startInfo);
             _player.SavePlayer();
             yield return new WaitForSeconds(0.1f);
             Application.Quit();
