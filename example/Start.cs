@@ -40,10 +40,9 @@ public static class LauncherScene
             field.SetValue(field.DeclaringType == typeof(Player) ? (object)player : launcher, Convert.ChangeType(pair[1], field.FieldType));
         }
 
-        // The engine calls every Awake before any Start, and Start in no set order: here the Player's first.
+        // The engine calls every Awake before any Start.
         launcherObject.SendMessage("Awake");
         playerObject.SendMessage("Start");
-        launcherObject.SendMessage("Start");
         foreach (string click in clicks)
         {
             launcherObject.SendMessage(click);
